@@ -1,3 +1,4 @@
+using ELMETRO.DynamicEntry.DataClass;
 using ELMETRO.DynamicEntry.ResponseModel;
 using ELMETRO.DynamicEntry.Service.Library;
 using ELMETRO.DynamicEntry.Util;
