@@ -49,10 +49,11 @@ public class DynamicServer : IDynamicService
         }
 
         List<JObject> kept;
-        if (!documents.TryGetValue(ykiho ?? "", out kept))
+        ykiho = ykiho ?? "";
+        if (!documents.TryGetValue(ykiho, out kept))
         {
             kept = new List<JObject>();
-            documents[ykiho ?? ""] = kept;
+            documents[ykiho] = kept;
         }
         string docNo = (string)metadata["DOC_NO"];
         if (string.IsNullOrEmpty(docNo))
