@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -136,6 +138,40 @@ public class RequestTests
         Assert.Equal(0, tables.Count);
         Assert.Equal("", tables.GetTableKeyByIndex(0));
         Assert.Equal("v", copy.GetRowDataByTblNameColName("T", 0, "A"));
+    }
+
+    private static object[] Walk(IEnumerator enumerator)
+    {
+        List<object> items = new List<object>();
+        while (enumerator.MoveNext())
+            items.Add(enumerator.Current);
+        enumerator.Reset();
+        return items.ToArray();
+    }
+
+    [Fact]
+    public void Enumerators_MoveNextWalksEveryItem_AndLeavesLookupsByPositionAndAddsWorking()
+    {
+        Table table = new Table("T");
+        table.Columns.AddColumns("A", "B");
+        table.Rows.Add("a0", "b0");
+        table.Rows.Add("a1", "b1");
+        Data data = new Data();
+        data.Add("K", "v");
+        Tables tables = new Tables();
+        tables.AddTable("T", table);
+        tables.Add("U");
+
+        Assert.Equal(new object[] { data["K"] }, Walk(data));
+        Assert.Equal(new object[] { table.Columns[0], table.Columns[1] }, Walk(table.Columns));
+        Assert.Equal(new object[] { table.Rows[0], table.Rows[1] }, Walk(table.Rows));
+        Assert.Equal(new object[] { table.Rows[1]["A"], table.Rows[1]["B"] }, Walk(table.Rows[1]));
+        Assert.Equal(new object[] { table, tables["U"] }, Walk(tables));
+
+        table.Columns.Add("C");
+        Assert.Equal("", table.GetRowDataWithColName(1, "C"));
+        Assert.Equal("v", data.GetValueByIndex(0));
+        Assert.Equal("U", tables[1].Key);
     }
 
     [Fact]

@@ -41,6 +41,10 @@ public class ResponseTests
         Assert.Equal(0, response.GetDataColCnt());
         Assert.Equal(0, response.GetDataRowCnt());
         Assert.Equal(0, response.DataToDynamicRequest().Metadata.Count);
+
+        DynamicResponse blank = JsonConvert.DeserializeObject<DynamicResponse>("{\"ListData\":\"\"}");
+        Assert.Equal(0, blank.GetDataRowCnt());
+        Assert.Equal("", blank.GetDataResultByColName(0, "DOC_NO"));
     }
 
     [Fact]

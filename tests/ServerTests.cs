@@ -135,7 +135,9 @@ public class ServerTests
     [Fact]
     public void DataToDynamicRequest_RebuildsTheRequestFromTheReply()
     {
-        DynamicRequest keyed = NewRequest("10000004", "SAMPLE01").requestData("10000004", "SAVE").DataToDynamicRequest();
+        DynamicRequest request = NewRequest("10000004", "SAMPLE01");
+        request.Tables.AddColumn("EMPTY", "CD");
+        DynamicRequest keyed = request.requestData("10000004", "SAVE").DataToDynamicRequest();
         DynamicRequest other = NewRequest("10000004", "OTHER").requestData("10000004", "SAVE").DataToDynamicRequest();
 
         Assert.Equal(new[] { "YKIHO", "FOM_VER", "RCV_NO", "SUPL_DATA_FOM_CD", "DOC_NO" },
@@ -145,6 +147,7 @@ public class ServerTests
         Assert.Equal("Kim", keyed.Elements.GetValueByKey("NAME"));
         Assert.False(keyed.Elements.ContainsKey("APND_DATA_NO"));
         Assert.Equal("J00", keyed.Tables.GetRowDataByTblNameColName("DIAG", 0, "DIAG_CD"));
+        Assert.True(keyed.Tables.ContainsKey("EMPTY"));
         Assert.Equal("a.txt", keyed.ApndDatas.GetRowDataWithColName(0, "APND_FILE_NM"));
         Assert.Equal("N", keyed.ApndDatas.GetRowDataWithColName(0, "ROW_STAT"));
     }

@@ -32,6 +32,7 @@ namespace ELMETRO.DynamicEntry.Model
     public class Columns: System.Collections.IEnumerator, System.Collections.IEnumerable
     {
         private int index = -1;
+        private int cursor = -1;
         private Table _table;
 
         private List<string> _lstKey = new List<string>();
@@ -82,6 +83,7 @@ namespace ELMETRO.DynamicEntry.Model
         {
             _lstKey.Clear();
             _dicColumn.Clear();
+            index = -1;
             Reset();
         }
 
@@ -95,12 +97,12 @@ namespace ELMETRO.DynamicEntry.Model
 
         object System.Collections.IEnumerator.Current
         {
-            get { return _lstKey[index]; }
+            get { return _dicColumn[_lstKey[cursor]]; }
         }
 
         /// <summary>
-        /// foreach uses this iterator, which keeps its own index, so it doesn't disturb the shared
-        /// index that MoveNext/Current use.
+        /// foreach uses this iterator, which keeps its own index, so it doesn't disturb the cursor
+        /// that MoveNext/Current use.
         /// </summary>
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
@@ -112,12 +114,12 @@ namespace ELMETRO.DynamicEntry.Model
 
         bool System.Collections.IEnumerator.MoveNext()
         {
-            if (index >= _lstKey.Count)
+            if (cursor >= _lstKey.Count)
             {
                 Reset();
                 return false;
             }
-            return ++index < _lstKey.Count;
+            return ++cursor < _lstKey.Count;
         }
 
         void System.Collections.IEnumerator.Reset()
@@ -127,7 +129,7 @@ namespace ELMETRO.DynamicEntry.Model
 
         private void Reset()
         {
-            index = -1;
+            cursor = -1;
         }
         #endregion
     }
@@ -144,6 +146,7 @@ namespace ELMETRO.DynamicEntry.Model
         private string _key = string.Empty;
         private string _value = string.Empty;
         private int index = -1;
+        private int cursor = -1;
 
         private List<string> _lstKey = new List<string>();
         private Dictionary<string, Data> _dicData = new Dictionary<string, Data>();
@@ -239,6 +242,7 @@ namespace ELMETRO.DynamicEntry.Model
             _value = string.Empty;
             _dicData.Clear();
             _lstKey.Clear();
+            index = -1;
             Reset();
         }
 
@@ -253,7 +257,7 @@ namespace ELMETRO.DynamicEntry.Model
 
         object System.Collections.IEnumerator.Current
         {
-            get { return _dicData[_lstKey[index]]; }
+            get { return _dicData[_lstKey[cursor]]; }
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
@@ -266,12 +270,12 @@ namespace ELMETRO.DynamicEntry.Model
 
         bool System.Collections.IEnumerator.MoveNext()
         {
-            if (index >= _lstKey.Count)
+            if (cursor >= _lstKey.Count)
             {
                 Reset();
                 return false;
             }
-            return ++index < _lstKey.Count;
+            return ++cursor < _lstKey.Count;
         }
 
         void System.Collections.IEnumerator.Reset()
@@ -281,7 +285,7 @@ namespace ELMETRO.DynamicEntry.Model
 
         private void Reset()
         {
-            index = -1;
+            cursor = -1;
         }
         #endregion
     }
@@ -294,6 +298,7 @@ namespace ELMETRO.DynamicEntry.Model
         private string _key = string.Empty;
         private string _value = string.Empty;
         private int index = -1;
+        private int cursor = -1;
 
         private Columns _columns;
         private List<string> _lstKey = new List<string>();
@@ -348,7 +353,7 @@ namespace ELMETRO.DynamicEntry.Model
 
         object System.Collections.IEnumerator.Current
         {
-            get { return _dicRow[_lstKey[index]]; }
+            get { return _dicRow[_lstKey[cursor]]; }
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
@@ -361,12 +366,12 @@ namespace ELMETRO.DynamicEntry.Model
 
         bool System.Collections.IEnumerator.MoveNext()
         {
-            if (index >= _lstKey.Count)
+            if (cursor >= _lstKey.Count)
             {
                 Reset();
                 return false;
             }
-            return ++index < _lstKey.Count;
+            return ++cursor < _lstKey.Count;
         }
 
         void System.Collections.IEnumerator.Reset()
@@ -376,7 +381,7 @@ namespace ELMETRO.DynamicEntry.Model
 
         private void Reset()
         {
-            index = -1;
+            cursor = -1;
         }
         #endregion
     }
@@ -390,6 +395,7 @@ namespace ELMETRO.DynamicEntry.Model
     public class Rows : System.Collections.IEnumerator, System.Collections.IEnumerable
     {
         private int index = -1;
+        private int cursor = -1;
         private Columns _columns;
 
         private List<Row> _lstRow = new List<Row>();
@@ -460,6 +466,7 @@ namespace ELMETRO.DynamicEntry.Model
         public void Clear()
         {
             _lstRow.Clear();
+            index = -1;
             Reset();
         }
 
@@ -467,7 +474,7 @@ namespace ELMETRO.DynamicEntry.Model
 
         object System.Collections.IEnumerator.Current
         {
-            get { return _lstRow[index]; }
+            get { return _lstRow[cursor]; }
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
@@ -480,12 +487,12 @@ namespace ELMETRO.DynamicEntry.Model
 
         bool System.Collections.IEnumerator.MoveNext()
         {
-            if (index >= _lstRow.Count)
+            if (cursor >= _lstRow.Count)
             {
                 Reset();
                 return false;
             }
-            return ++index < _lstRow.Count;
+            return ++cursor < _lstRow.Count;
         }
 
         void System.Collections.IEnumerator.Reset()
@@ -494,7 +501,7 @@ namespace ELMETRO.DynamicEntry.Model
         }
         private void Reset()
         {
-            index = -1;
+            cursor = -1;
         }
         #endregion
     }

@@ -14,10 +14,11 @@ namespace ELMETRO.DynamicEntry.Model
     public class Tables : IEnumerator, IEnumerable
     {
         /// <summary>
-        /// Tracks the highest valid position while tables are added, and also serves as the
-        /// enumerator cursor, so MoveNext and Reset move the same value that bounds index lookups.
+        /// Tracks the highest valid position while tables are added; index lookups are bounded by
+        /// it. The enumerator keeps its own cursor, so MoveNext and Reset leave it alone.
         /// </summary>
         private int index = -1;
+        private int cursor = -1;
         private List<string> _lstKey = new List<string>();
         private Dictionary<string, Table> _dicTable = new Dictionary<string, Table>();
 
@@ -42,8 +43,8 @@ namespace ELMETRO.DynamicEntry.Model
         }
 
         /// <summary>
-        /// Only the upper bound is checked against the shared cursor; a negative position falls
-        /// through to the list lookup.
+        /// Only the upper bound is checked, against the highest valid position; a negative position
+        /// falls through to the list lookup.
         /// </summary>
         public Table this[int index]
         {
@@ -273,8 +274,8 @@ namespace ELMETRO.DynamicEntry.Model
         }
 
         /// <summary>
-        /// Each table is cleared before the maps are emptied, then the cursor goes back to -1 so
-        /// later index lookups reject every position.
+        /// Each table is cleared before the maps are emptied, then index and the cursor go back to
+        /// -1 so later index lookups reject every position.
         /// </summary>
         public void Clear()
         {
@@ -285,6 +286,7 @@ namespace ELMETRO.DynamicEntry.Model
             this._lstKey.Clear();
             this._dicTable.Clear();
 
+            this.index = -1;
             this.Reset();
         }
 
@@ -310,12 +312,12 @@ namespace ELMETRO.DynamicEntry.Model
 
         object IEnumerator.Current
         {
-            get { return this._dicTable[this._lstKey[this.index]]; }
+            get { return this._dicTable[this._lstKey[this.cursor]]; }
         }
 
         /// <summary>
-        /// Walks the key list with its own loop variable, so foreach does not touch the shared
-        /// cursor that index lookups rely on.
+        /// Walks the key list with its own loop variable, so foreach does not touch the cursor
+        /// that MoveNext uses.
         /// </summary>
         IEnumerator IEnumerable.GetEnumerator()
         {
@@ -331,13 +333,13 @@ namespace ELMETRO.DynamicEntry.Model
         /// </summary>
         bool IEnumerator.MoveNext()
         {
-            if (this.index >= this._lstKey.Count)
+            if (this.cursor >= this._lstKey.Count)
             {
                 this.Reset();
                 return false;
             }
 
-            return (++this.index < this._lstKey.Count);
+            return (++this.cursor < this._lstKey.Count);
         }
 
         void IEnumerator.Reset()
@@ -347,7 +349,7 @@ namespace ELMETRO.DynamicEntry.Model
 
         private void Reset()
         {
-            this.index = -1;
+            this.cursor = -1;
         }
         #endregion
     }

@@ -10,7 +10,7 @@ namespace ELMETRO.DynamicEntry.ResponseModel
     public class DatasResponse : Response
     {
         private object _data;
-        protected JObject jObject;
+        protected JObject jObject = new JObject();
 
         public string GetElementsResult(string key)
         {

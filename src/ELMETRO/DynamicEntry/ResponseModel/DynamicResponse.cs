@@ -45,6 +45,7 @@ namespace ELMETRO.DynamicEntry.ResponseModel
                 else
                 {
                     this._datas = new Data();
+                    this.jObject = null;
                 }
             }
         }
@@ -145,7 +146,7 @@ namespace ELMETRO.DynamicEntry.ResponseModel
                 foreach (JProperty property3 in obj4.Properties())
                 {
                     string str4 = property3.Value.ToString();
-                    if (!str4.Substring(0, 1).Equals("["))
+                    if (!str4.StartsWith("["))
                     {
                         StringBuilder builder = new StringBuilder();
                         builder.Append("[");
@@ -153,14 +154,14 @@ namespace ELMETRO.DynamicEntry.ResponseModel
                         builder.Append("]");
                         str4 = builder.ToString();
                     }
-                    Table table2 = JsonUtil.JsonToTable(str4, property3.Name);
+                    Table table2 = str4.Equals("[]") ? new Table(property3.Name) : JsonUtil.JsonToTable(str4, property3.Name);
                     request.Tables.AddTable(property3.Name, table2);
                 }
             }
             if ((obj3 != null) && obj3.ContainsKey("APND_DATA_NO"))
             {
                 string str5 = obj3["APND_DATA_NO"].ToString();
-                if (!str5.Substring(0, 1).Equals("["))
+                if (!str5.StartsWith("["))
                 {
                     StringBuilder builder2 = new StringBuilder();
                     builder2.Append("[");
@@ -189,7 +190,7 @@ namespace ELMETRO.DynamicEntry.ResponseModel
         public string GetDataResultByColIndex(int rowIndex, int colIndex)
         {
             string str = string.Empty;
-            if ((this._listData == null) || this._listData.ToString().Equals("[]"))
+            if ((this._listData == null) || this._listData.ToString().Equals("[]") || this._listData.ToString().Equals(string.Empty))
             {
                 return string.Empty;
             }
@@ -208,7 +209,7 @@ namespace ELMETRO.DynamicEntry.ResponseModel
         public string GetDataResultByColName(int rowIndex, string colName)
         {
             string str = string.Empty;
-            if ((this._listData == null) || this._listData.ToString().Equals("[]"))
+            if ((this._listData == null) || this._listData.ToString().Equals("[]") || this._listData.ToString().Equals(string.Empty))
             {
                 return string.Empty;
             }
@@ -226,7 +227,7 @@ namespace ELMETRO.DynamicEntry.ResponseModel
 
         public int GetDataColCnt()
         {
-            if ((this._listData == null) || this._listData.ToString().Equals("[]"))
+            if ((this._listData == null) || this._listData.ToString().Equals("[]") || this._listData.ToString().Equals(string.Empty))
             {
                 return 0;
             }
@@ -236,7 +237,7 @@ namespace ELMETRO.DynamicEntry.ResponseModel
 
         public int GetDataRowCnt()
         {
-            if ((this._listData == null) || this._listData.ToString().Equals("[]"))
+            if ((this._listData == null) || this._listData.ToString().Equals("[]") || this._listData.ToString().Equals(string.Empty))
             {
                 return 0;
             }

@@ -78,7 +78,7 @@ namespace ELMETRO.DynamicEntry.ResponseModel
         public string GetDataResultByColIndex(int rowIndex, int colIndex)
         {
             string result = string.Empty;
-            if (_data == null || _data.ToString().Equals("[]"))
+            if (_data == null || _data.ToString().Equals("[]") || _data.ToString().Equals(string.Empty))
                 return string.Empty;
 
             // Parsing sits outside the try, so malformed JSON still throws to the caller.
@@ -97,7 +97,7 @@ namespace ELMETRO.DynamicEntry.ResponseModel
         public string GetDataResultByColName(int rowIndex, string colName)
         {
             string result = string.Empty;
-            if (_data == null || _data.ToString().Equals("[]"))
+            if (_data == null || _data.ToString().Equals("[]") || _data.ToString().Equals(string.Empty))
                 return string.Empty;
 
             DataTable dataTable = JArray.Parse(_data.ToString()).ToObject(typeof(DataTable)) as DataTable;
@@ -114,12 +114,12 @@ namespace ELMETRO.DynamicEntry.ResponseModel
         }
         
         /// <summary>
-        /// Returns 0 for null or "[]" but, unlike the Data setter, an empty string reaches the
-        /// parser.
+        /// Returns 0 for null, an empty string or "[]", as the Data setter gives an empty Table for
+        /// them.
         /// </summary>
         public int GetDataColCnt()
         {
-            if (_data == null || _data.ToString().Equals("[]"))
+            if (_data == null || _data.ToString().Equals("[]") || _data.ToString().Equals(string.Empty))
                 return 0;
 
             DataTable dataTable = JArray.Parse(_data.ToString()).ToObject(typeof(DataTable)) as DataTable;
@@ -128,7 +128,7 @@ namespace ELMETRO.DynamicEntry.ResponseModel
         }
         public int GetDataRowCnt()
         {
-            if (_data == null || _data.ToString().Equals("[]"))
+            if (_data == null || _data.ToString().Equals("[]") || _data.ToString().Equals(string.Empty))
                 return 0;
 
             DataTable dataTable = JArray.Parse(_data.ToString()).ToObject(typeof(DataTable)) as DataTable;

@@ -110,7 +110,7 @@ namespace ELMETRO.DynamicEntry.Util
             if (obj2.ContainsKey(key))
             {
                 string str = obj2[key].ToString();
-                if (!str.Substring(0, 1).Equals("["))
+                if (!str.StartsWith("["))
                 {
                     StringBuilder builder = new StringBuilder();
                     builder.Append("[");

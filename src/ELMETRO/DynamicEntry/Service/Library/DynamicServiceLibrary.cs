@@ -67,10 +67,12 @@ namespace ELMETRO.DynamicEntry.Service.Library
                 }
                 catch (EndpointNotFoundException exception1)
                 {
+                    client.Abort();
                     return new DynamicResponse { Result = false, ErrorMessage = exception1.Message, ErrorCode = "error.agent.endpoint" };
                 }
                 catch (Exception exception2)
                 {
+                    client.Abort();
                     return new DynamicResponse { Result = false, ErrorMessage = exception2.Message, ErrorCode = "error.agent.unknown" };
                 }
             }
@@ -87,10 +89,12 @@ namespace ELMETRO.DynamicEntry.Service.Library
                 }
                 catch (EndpointNotFoundException exception1)
                 {
+                    client.Abort();
                     return new DynamicResponse { Result = false, ErrorMessage = exception1.Message, ErrorCode = "error.agent.endpoint" };
                 }
                 catch (Exception exception2)
                 {
+                    client.Abort();
                     return new DynamicResponse { Result = false, ErrorMessage = exception2.Message, ErrorCode = "error.agent.unknown" };
                 }
             }
@@ -108,6 +112,7 @@ namespace ELMETRO.DynamicEntry.Service.Library
                 }
                 catch (Exception exception)
                 {
+                    client.Abort();
                     strErrMsg = exception.Message;
                 }
                 return flag;
@@ -153,6 +158,7 @@ namespace ELMETRO.DynamicEntry.Service.Library
                 }
                 catch (Exception)
                 {
+                    client.Abort();
                 }
             }
         }
