@@ -5,7 +5,6 @@ namespace ELMETRO.DynamicEntry.Service.Library
     using System;
     using System.Collections.Generic;
     using System.Data;
-    using System.IO;
     using System.Runtime.InteropServices;
     using System.ServiceModel;
     using System.Text;
@@ -40,15 +39,15 @@ namespace ELMETRO.DynamicEntry.Service.Library
             this.Binding.BypassProxyOnLocal = false;
             this.Binding.UseDefaultWebProxy = true;
             this.Binding.AllowCookies = false;
-            this.Binding.MaxBufferPoolSize = 0x7fffffffL;
-            this.Binding.MaxReceivedMessageSize = 0x7fffffffL;
+            this.Binding.MaxBufferPoolSize = int.MaxValue;
+            this.Binding.MaxReceivedMessageSize = int.MaxValue;
             this.Binding.MessageEncoding = WSMessageEncoding.Text;
             this.Binding.TextEncoding = Encoding.UTF8;
-            this.Binding.ReaderQuotas.MaxDepth = 0x20;
-            this.Binding.ReaderQuotas.MaxStringContentLength = 0x7fffffff;
-            this.Binding.ReaderQuotas.MaxArrayLength = 0x7fffffff;
-            this.Binding.ReaderQuotas.MaxBytesPerRead = 0x1000;
-            this.Binding.ReaderQuotas.MaxNameTableCharCount = 0x7fffffff;
+            this.Binding.ReaderQuotas.MaxDepth = 32;
+            this.Binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
+            this.Binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
+            this.Binding.ReaderQuotas.MaxBytesPerRead = 4096;
+            this.Binding.ReaderQuotas.MaxNameTableCharCount = int.MaxValue;
             this.Binding.Security.Transport.ProxyCredentialType = HttpProxyCredentialType.None;
             this.Binding.Security.Transport.Realm = "";
             this.Binding.Security.Mode = SecurityMode.None;
@@ -58,99 +57,94 @@ namespace ELMETRO.DynamicEntry.Service.Library
 
         public DynamicResponse requestData(string ykiho, string fnctNm, string json)
         {
-            DynamicServiceClient client = new DynamicServiceClient(this.Binding, new EndpointAddress(this.Url));
-            using (client)
+            using (DynamicServiceClient client = new DynamicServiceClient(this.Binding, new EndpointAddress(this.Url)))
             {
                 try
                 {
                     return JsonConvert.DeserializeObject<DynamicResponse>(client.requestData(ykiho, json));
                 }
-                catch (EndpointNotFoundException exception1)
+                catch (EndpointNotFoundException exception)
                 {
                     client.Abort();
-                    return new DynamicResponse { Result = false, ErrorMessage = exception1.Message, ErrorCode = "error.agent.endpoint" };
+                    return new DynamicResponse { Result = false, ErrorMessage = exception.Message, ErrorCode = "error.agent.endpoint" };
                 }
-                catch (Exception exception2)
+                catch (Exception exception)
                 {
                     client.Abort();
-                    return new DynamicResponse { Result = false, ErrorMessage = exception2.Message, ErrorCode = "error.agent.unknown" };
+                    return new DynamicResponse { Result = false, ErrorMessage = exception.Message, ErrorCode = "error.agent.unknown" };
                 }
             }
         }
 
         public DynamicResponse requestSimpleData(string fnctNm, string json)
         {
-            DynamicServiceClient client = new DynamicServiceClient(this.Binding, new EndpointAddress(this.Url));
-            using (client)
+            using (DynamicServiceClient client = new DynamicServiceClient(this.Binding, new EndpointAddress(this.Url)))
             {
                 try
                 {
                     return JsonConvert.DeserializeObject<DynamicResponse>(client.requestSimpleData(json));
                 }
-                catch (EndpointNotFoundException exception1)
+                catch (EndpointNotFoundException exception)
                 {
                     client.Abort();
-                    return new DynamicResponse { Result = false, ErrorMessage = exception1.Message, ErrorCode = "error.agent.endpoint" };
+                    return new DynamicResponse { Result = false, ErrorMessage = exception.Message, ErrorCode = "error.agent.endpoint" };
                 }
-                catch (Exception exception2)
+                catch (Exception exception)
                 {
                     client.Abort();
-                    return new DynamicResponse { Result = false, ErrorMessage = exception2.Message, ErrorCode = "error.agent.unknown" };
+                    return new DynamicResponse { Result = false, ErrorMessage = exception.Message, ErrorCode = "error.agent.unknown" };
                 }
             }
         }
 
         public bool GetStdVldData(ref DataSet dsData, ref string strErrMsg)
         {
-            DynamicServiceClient client = new DynamicServiceClient(this.Binding, new EndpointAddress(this.Url));
-            using (client)
+            using (DynamicServiceClient client = new DynamicServiceClient(this.Binding, new EndpointAddress(this.Url)))
             {
-                bool flag = false;
+                bool result = false;
                 try
                 {
-                    flag = client.GetStdVldData(ref dsData, ref strErrMsg);
+                    result = client.GetStdVldData(ref dsData, ref strErrMsg);
                 }
                 catch (Exception exception)
                 {
                     client.Abort();
                     strErrMsg = exception.Message;
                 }
-                return flag;
+                return result;
             }
         }
 
         internal string GetValueBySectionNameAndKey(string sectionName, string key)
         {
-            string str = "";
+            string value = "";
             try
             {
                 string fileName = string.Format("{0}\\{1}", "C:\\Temp\\ELMETRO", "ElmetroIea.config");
-                new FileInfo(fileName);
                 XmlDocument document = new XmlDocument();
                 document.XmlResolver = null;
                 document.Load(fileName);
                 XmlNode node = document.SelectSingleNode(string.Format("//{0}/add[@key='{1}']", sectionName, key));
                 if (node != null)
                 {
-                    str = node.Attributes["value"].Value;
+                    value = node.Attributes["value"].Value;
                 }
                 else
                 {
-                    str = "http://localhost:3333/dymgr";
+                    value = "http://localhost:3333/dymgr";
                 }
             }
             catch (Exception)
             {
                 MessageBox.Show("서비스 url 정보를 불러오는중에 에러가 발생하였습니다.");
-                str = "http://localhost:3333/dymgr";
+                value = "http://localhost:3333/dymgr";
             }
-            return str;
+            return value;
         }
 
         public void SaveErrorLog(List<string> lstErrMsg)
         {
-            DynamicServiceClient client = new DynamicServiceClient(this.Binding, new EndpointAddress(this.Url));
-            using (client)
+            using (DynamicServiceClient client = new DynamicServiceClient(this.Binding, new EndpointAddress(this.Url)))
             {
                 try
                 {
