@@ -21,9 +21,9 @@ namespace ELMETRO.DynamicEntry.Util
             for (int i = 0; i < array.Count; i++)
             {
                 table.Rows.AddRow();
-                foreach (JProperty property2 in ((JObject) array[i]).Properties())
+                foreach (JProperty property in ((JObject) array[i]).Properties())
                 {
-                    table.Rows[i][property2.Name].Value = property2.Value.ToString();
+                    table.Rows[i][property.Name].Value = property.Value.ToString();
                 }
             }
             return table;
@@ -33,13 +33,13 @@ namespace ELMETRO.DynamicEntry.Util
         {
             if ((request.Elements.Count >= 1) || (request.ApndDatas.Rows.Count >= 1))
             {
-                JObject obj2 = new JObject();
+                JObject elements = new JObject();
                 foreach (Data data in request.Elements)
                 {
-                    obj2.Add(data.Key, UtilMethods.IsNull(data.Value));
+                    elements.Add(data.Key, UtilMethods.IsNull(data.Value));
                 }
-                SetApndDataToJson(request, obj2);
-                jObject.Add("elements", obj2);
+                SetApndDataToJson(request, elements);
+                jObject.Add("elements", elements);
             }
         }
 
@@ -47,12 +47,12 @@ namespace ELMETRO.DynamicEntry.Util
         {
             if (request.Tables.Count >= 1)
             {
-                JObject obj2 = new JObject();
+                JObject tables = new JObject();
                 foreach (Table table in request.Tables)
                 {
-                    obj2.Add(table.Key, SetTableToJson(table));
+                    tables.Add(table.Key, SetTableToJson(table));
                 }
-                jObject.Add("tables", obj2);
+                jObject.Add("tables", tables);
             }
         }
 
@@ -84,7 +84,7 @@ namespace ELMETRO.DynamicEntry.Util
                 {
                     content.Add(table.Rows[i][j].Key, UtilMethods.IsNull(table.Rows[i][j].Value));
                 }
-                array.Add(((JToken) content).DeepClone());
+                array.Add(content.DeepClone());
                 content.RemoveAll();
             }
             return array;
@@ -94,31 +94,31 @@ namespace ELMETRO.DynamicEntry.Util
         {
             if (request.Subdata.Count >= 1)
             {
-                JObject obj2 = new JObject();
+                JObject subdata = new JObject();
                 foreach (Data data in request.Subdata)
                 {
-                    obj2.Add(data.Key, UtilMethods.IsNull(data.Value));
+                    subdata.Add(data.Key, UtilMethods.IsNull(data.Value));
                 }
-                jObject.Add("subdata", obj2);
+                jObject.Add("subdata", subdata);
             }
         }
 
         public static DataTable GetKeyTable(string json, string key)
         {
-            JObject obj2 = JObject.Parse(json);
+            JObject jObject = JObject.Parse(json);
             DataTable table = new DataTable();
-            if (obj2.ContainsKey(key))
+            if (jObject.ContainsKey(key))
             {
-                string str = obj2[key].ToString();
-                if (!str.StartsWith("["))
+                string tableJson = jObject[key].ToString();
+                if (!tableJson.StartsWith("["))
                 {
                     StringBuilder builder = new StringBuilder();
                     builder.Append("[");
-                    builder.Append(str);
+                    builder.Append(tableJson);
                     builder.Append("]");
-                    str = builder.ToString();
+                    tableJson = builder.ToString();
                 }
-                table = JArray.Parse(str).ToObject(typeof(DataTable)) as DataTable;
+                table = JArray.Parse(tableJson).ToObject(typeof(DataTable)) as DataTable;
             }
             return table;
         }
@@ -135,13 +135,13 @@ namespace ELMETRO.DynamicEntry.Util
 
         public static string GetKeyData(string json, string key)
         {
-            JObject obj2 = JObject.Parse(json);
-            string str = string.Empty;
-            if (obj2.ContainsKey(key))
+            JObject jObject = JObject.Parse(json);
+            string value = string.Empty;
+            if (jObject.ContainsKey(key))
             {
-                str = obj2[key].ToString();
+                value = jObject[key].ToString();
             }
-            return str;
+            return value;
         }
     }
 }

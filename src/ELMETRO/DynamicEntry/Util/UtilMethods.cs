@@ -24,12 +24,12 @@ namespace ELMETRO.DynamicEntry.Util
         internal static bool ArgumentValidation(string parameter, string value, Type type, ref DynamicResponse response, ref List<string> lstErrMsg)
         {
             string parameterName = string.Empty;
-            bool flag = ArgumentValidation(parameter, value, ref parameterName, 1);
-            if (!flag)
+            bool isValid = ArgumentValidation(parameter, value, ref parameterName, 1);
+            if (!isValid)
             {
                 SetResponseFalse(parameterName, type, ref response, ref lstErrMsg);
             }
-            return flag;
+            return isValid;
         }
 
         public static DataTable CopyToDataTable(DataRow[] dataRows)
@@ -48,16 +48,16 @@ namespace ELMETRO.DynamicEntry.Util
 
         public static bool IsMatch(string pattern, string value)
         {
-            bool flag = false;
+            bool result = false;
             try
             {
-                flag = new Regex(pattern).IsMatch(new Regex(@"(\r\n|\r|\n)").Replace(value, string.Empty));
+                result = new Regex(pattern).IsMatch(new Regex(@"(\r\n|\r|\n)").Replace(value, string.Empty));
             }
             catch
             {
-                flag = false;
+                result = false;
             }
-            return flag;
+            return result;
         }
 
         public static string IsNull(string value)
