@@ -14,12 +14,12 @@ namespace ELMETRO.DynamicEntry.ResponseModel
 
         public string GetElementsResult(string key)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if (this.jObject.ContainsKey("elements"))
             {
-                str = JsonUtil.GetKeyData(this.jObject["elements"].ToString(), key);
+                result = JsonUtil.GetKeyData(this.jObject["elements"].ToString(), key);
             }
-            return str;
+            return result;
         }
 
         public string GetJsonResult()
@@ -29,48 +29,48 @@ namespace ELMETRO.DynamicEntry.ResponseModel
 
         public string GetMetadataResult(string key)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if (this.jObject.ContainsKey("metadata"))
             {
-                str = JsonUtil.GetKeyData(this.jObject["metadata"].ToString(), key);
+                result = JsonUtil.GetKeyData(this.jObject["metadata"].ToString(), key);
             }
-            return str;
+            return result;
         }
 
         public string GetTableResultByColIndex(string key, int rowIndex, int colIndex)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if (this.jObject.ContainsKey("tables"))
             {
                 DataTable table = JsonUtil.GetKeyTable(this.jObject["tables"].ToString(), key);
                 try
                 {
-                    str = table.Rows[rowIndex][colIndex].ToString();
+                    result = table.Rows[rowIndex][colIndex].ToString();
                 }
                 catch (Exception)
                 {
-                    str = string.Empty;
+                    result = string.Empty;
                 }
             }
-            return str;
+            return result;
         }
 
         public string GetTableResultByColName(string key, int rowIndex, string colName)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if (this.jObject.ContainsKey("tables"))
             {
                 DataTable table = JsonUtil.GetKeyTable(this.jObject["tables"].ToString(), key);
                 try
                 {
-                    str = table.Rows[rowIndex][colName].ToString();
+                    result = table.Rows[rowIndex][colName].ToString();
                 }
                 catch (Exception)
                 {
-                    str = string.Empty;
+                    result = string.Empty;
                 }
             }
-            return str;
+            return result;
         }
 
         public int GetTableColCnt(string key)

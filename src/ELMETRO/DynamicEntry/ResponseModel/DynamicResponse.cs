@@ -82,97 +82,97 @@ namespace ELMETRO.DynamicEntry.ResponseModel
         public DynamicRequest DataToDynamicRequest()
         {
             DynamicRequest request = new DynamicRequest();
-            JObject obj2 = null;
-            JObject obj3 = null;
+            JObject metadata = null;
+            JObject elements = null;
             if (this.jObject == null)
             {
                 return request;
             }
             if (this.jObject.ContainsKey("metadata"))
             {
-                obj2 = this.jObject["metadata"] as JObject;
-                string str = string.Empty;
-                string str2 = string.Empty;
-                DataTable table = new DataTable();
-                if (obj2.ContainsKey("SUPL_DATA_FOM_CD"))
+                metadata = this.jObject["metadata"] as JObject;
+                string suplDataFomCd = string.Empty;
+                string fomVer = string.Empty;
+                DataTable keyTable = new DataTable();
+                if (metadata.ContainsKey("SUPL_DATA_FOM_CD"))
                 {
-                    str = obj2["SUPL_DATA_FOM_CD"].ToString();
+                    suplDataFomCd = metadata["SUPL_DATA_FOM_CD"].ToString();
                 }
-                if (obj2.ContainsKey("FOM_VER"))
+                if (metadata.ContainsKey("FOM_VER"))
                 {
-                    str2 = obj2["FOM_VER"].ToString();
+                    fomVer = metadata["FOM_VER"].ToString();
                 }
                 if (StdVldData.IsConnected)
                 {
-                    table = UtilMethods.CopyToDataTable(StdVldData.TblKeyData.Select(string.Format("SUPL_DATA_FOM_CD = '{0}' and FOM_VER = '{1}' and TBL_FOM_CZITM_CD = '{2}'", str.Replace("'", "''"), str2.Replace("'", "''"), "METADATA"), "SORT_ORD"));
+                    keyTable = UtilMethods.CopyToDataTable(StdVldData.TblKeyData.Select(string.Format("SUPL_DATA_FOM_CD = '{0}' and FOM_VER = '{1}' and TBL_FOM_CZITM_CD = '{2}'", suplDataFomCd.Replace("'", "''"), fomVer.Replace("'", "''"), "METADATA"), "SORT_ORD"));
                 }
-                if (table.Rows.Count < 1)
+                if (keyTable.Rows.Count < 1)
                 {
-                    foreach (JProperty property in obj2.Properties())
+                    foreach (JProperty property in metadata.Properties())
                     {
                         request.Metadata[property.Name].Value = property.Value.ToString();
                     }
                 }
                 else
                 {
-                    foreach (DataRow row in table.Rows)
+                    foreach (DataRow row in keyTable.Rows)
                     {
                         string name = row["FOM_CZITM_CD"].ToString();
-                        if (obj2.ContainsKey(name))
+                        if (metadata.ContainsKey(name))
                         {
-                            request.Metadata[name].Value = obj2[name].ToString();
+                            request.Metadata[name].Value = metadata[name].ToString();
                         }
                     }
-                    if (obj2.ContainsKey("DOC_NO"))
+                    if (metadata.ContainsKey("DOC_NO"))
                     {
-                        request.Metadata["DOC_NO"].Value = obj2["DOC_NO"].ToString();
+                        request.Metadata["DOC_NO"].Value = metadata["DOC_NO"].ToString();
                     }
                 }
             }
             if (this.jObject.ContainsKey("elements"))
             {
-                obj3 = this.jObject["elements"] as JObject;
-                foreach (JProperty property2 in obj3.Properties())
+                elements = this.jObject["elements"] as JObject;
+                foreach (JProperty property in elements.Properties())
                 {
-                    if (!property2.Name.Equals("APND_DATA_NO"))
+                    if (!property.Name.Equals("APND_DATA_NO"))
                     {
-                        request.Elements[property2.Name].Value = property2.Value.ToString();
+                        request.Elements[property.Name].Value = property.Value.ToString();
                     }
                 }
             }
             if (this.jObject.ContainsKey("tables"))
             {
-                JObject obj4 = this.jObject["tables"] as JObject;
-                foreach (JProperty property3 in obj4.Properties())
+                JObject tables = this.jObject["tables"] as JObject;
+                foreach (JProperty property in tables.Properties())
                 {
-                    string str4 = property3.Value.ToString();
-                    if (!str4.StartsWith("["))
+                    string tableJson = property.Value.ToString();
+                    if (!tableJson.StartsWith("["))
                     {
                         StringBuilder builder = new StringBuilder();
                         builder.Append("[");
-                        builder.Append(str4);
+                        builder.Append(tableJson);
                         builder.Append("]");
-                        str4 = builder.ToString();
+                        tableJson = builder.ToString();
                     }
-                    Table table2 = str4.Equals("[]") ? new Table(property3.Name) : JsonUtil.JsonToTable(str4, property3.Name);
-                    request.Tables.AddTable(property3.Name, table2);
+                    Table table = tableJson.Equals("[]") ? new Table(property.Name) : JsonUtil.JsonToTable(tableJson, property.Name);
+                    request.Tables.AddTable(property.Name, table);
                 }
             }
-            if ((obj3 != null) && obj3.ContainsKey("APND_DATA_NO"))
+            if ((elements != null) && elements.ContainsKey("APND_DATA_NO"))
             {
-                string str5 = obj3["APND_DATA_NO"].ToString();
-                if (!str5.StartsWith("["))
+                string apndJson = elements["APND_DATA_NO"].ToString();
+                if (!apndJson.StartsWith("["))
                 {
-                    StringBuilder builder2 = new StringBuilder();
-                    builder2.Append("[");
-                    builder2.Append(str5);
-                    builder2.Append("]");
-                    str5 = builder2.ToString();
+                    StringBuilder builder = new StringBuilder();
+                    builder.Append("[");
+                    builder.Append(apndJson);
+                    builder.Append("]");
+                    apndJson = builder.ToString();
                 }
-                foreach (JToken token in JArray.Parse(str5).Children())
+                foreach (JToken token in JArray.Parse(apndJson).Children())
                 {
-                    JObject obj5 = token as JObject;
-                    request.ApndDatas.Rows.Add(new string[] { obj5.ContainsKey("TYPE") ? obj5["TYPE"].ToString() : "", obj5.ContainsKey("FORM_TYPE") ? obj5["FORM_TYPE"].ToString() : "", obj5.ContainsKey("APND_DATA_NO") ? obj5["APND_DATA_NO"].ToString() : "", obj5.ContainsKey("FILE_NO") ? obj5["FILE_NO"].ToString() : "", obj5.ContainsKey("APND_FILE_NM") ? obj5["APND_FILE_NM"].ToString() : "", obj5.ContainsKey("APND_FILE_SZ") ? obj5["APND_FILE_SZ"].ToString() : "", obj5.ContainsKey("LOCAL_FILE_PTH") ? obj5["LOCAL_FILE_PTH"].ToString() : "", obj5.ContainsKey("INSUP_TP_CD") ? obj5["INSUP_TP_CD"].ToString() : "", obj5.ContainsKey("FOM_REF_BIZ_TP_CD") ? obj5["FOM_REF_BIZ_TP_CD"].ToString() : "", obj5.ContainsKey("APND_FILE_TBL_CZITM_CD") ? obj5["APND_FILE_TBL_CZITM_CD"].ToString() : "", obj5.ContainsKey("APND_FILE_FOM_CZITM_CD") ? obj5["APND_FILE_FOM_CZITM_CD"].ToString() : "", "N" });
+                    JObject apndData = token as JObject;
+                    request.ApndDatas.Rows.Add(new string[] { apndData.ContainsKey("TYPE") ? apndData["TYPE"].ToString() : "", apndData.ContainsKey("FORM_TYPE") ? apndData["FORM_TYPE"].ToString() : "", apndData.ContainsKey("APND_DATA_NO") ? apndData["APND_DATA_NO"].ToString() : "", apndData.ContainsKey("FILE_NO") ? apndData["FILE_NO"].ToString() : "", apndData.ContainsKey("APND_FILE_NM") ? apndData["APND_FILE_NM"].ToString() : "", apndData.ContainsKey("APND_FILE_SZ") ? apndData["APND_FILE_SZ"].ToString() : "", apndData.ContainsKey("LOCAL_FILE_PTH") ? apndData["LOCAL_FILE_PTH"].ToString() : "", apndData.ContainsKey("INSUP_TP_CD") ? apndData["INSUP_TP_CD"].ToString() : "", apndData.ContainsKey("FOM_REF_BIZ_TP_CD") ? apndData["FOM_REF_BIZ_TP_CD"].ToString() : "", apndData.ContainsKey("APND_FILE_TBL_CZITM_CD") ? apndData["APND_FILE_TBL_CZITM_CD"].ToString() : "", apndData.ContainsKey("APND_FILE_FOM_CZITM_CD") ? apndData["APND_FILE_FOM_CZITM_CD"].ToString() : "", "N" });
                 }
             }
             return request;
@@ -189,7 +189,7 @@ namespace ELMETRO.DynamicEntry.ResponseModel
 
         public string GetDataResultByColIndex(int rowIndex, int colIndex)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if ((this._listData == null) || this._listData.ToString().Equals("[]") || this._listData.ToString().Equals(string.Empty))
             {
                 return string.Empty;
@@ -197,18 +197,18 @@ namespace ELMETRO.DynamicEntry.ResponseModel
             DataTable table = JArray.Parse(this._listData.ToString()).ToObject(typeof(DataTable)) as DataTable;
             try
             {
-                str = table.Rows[rowIndex][colIndex].ToString();
+                result = table.Rows[rowIndex][colIndex].ToString();
             }
             catch (Exception)
             {
-                str = string.Empty;
+                result = string.Empty;
             }
-            return str;
+            return result;
         }
 
         public string GetDataResultByColName(int rowIndex, string colName)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if ((this._listData == null) || this._listData.ToString().Equals("[]") || this._listData.ToString().Equals(string.Empty))
             {
                 return string.Empty;
@@ -216,13 +216,13 @@ namespace ELMETRO.DynamicEntry.ResponseModel
             DataTable table = JArray.Parse(this._listData.ToString()).ToObject(typeof(DataTable)) as DataTable;
             try
             {
-                str = table.Rows[rowIndex][colName].ToString();
+                result = table.Rows[rowIndex][colName].ToString();
             }
             catch (Exception)
             {
-                str = string.Empty;
+                result = string.Empty;
             }
-            return str;
+            return result;
         }
 
         public int GetDataColCnt()
