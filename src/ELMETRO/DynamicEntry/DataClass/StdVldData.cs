@@ -80,7 +80,7 @@ namespace ELMETRO.DynamicEntry.DataClass
             get { return _hasFreeData; }
         }
 
-        public static string ErrorMessage1
+        public static string ErrorMessage
         {
             get { return _strErrMsg; }
         }

@@ -169,11 +169,10 @@ namespace ELMETRO.DynamicEntry.Model
 
 
             string location = Assembly.GetExecutingAssembly().Location;
-            string fullName = location;
             // Takes the text after the last separator, which is the assembly's file name, e.g.
             // "C:\lib\x.dll" gives "x.dll".
-            int startIndex = fullName.LastIndexOf(Path.DirectorySeparatorChar);
-            string fileName = fullName.Substring(startIndex + Path.DirectorySeparatorChar.ToString().Length);
+            int startIndex = location.LastIndexOf(Path.DirectorySeparatorChar);
+            string fileName = location.Substring(startIndex + Path.DirectorySeparatorChar.ToString().Length);
             string fileVersion = FileVersionInfo.GetVersionInfo(location).FileVersion.ToString();
             string mntFmtVersion = "";
             try
